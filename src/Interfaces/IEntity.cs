@@ -1,0 +1,13 @@
+namespace BELDEREN.EFCore.Interfaces;
+
+/// <summary>
+/// Base entity interface
+/// </summary>
+/// <typeparam name="TKey">The primary key type</typeparam>
+public interface IEntity<TKey>: Shared.Entities.Interfaces.IAuditable, Shared.Entities.Interfaces.ISoftDelete
+{
+    /// <summary>
+    /// Unique Id
+    /// </summary>
+    public TKey Id { get; set; }
+}
