@@ -1,4 +1,4 @@
-namespace BELDEREN.EFCore.Interfaces;
+namespace BELDEREN.Shared.Entities.Interfaces;
 
 /// <summary>
 /// Base entity interface

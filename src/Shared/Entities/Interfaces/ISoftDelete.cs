@@ -1,0 +1,6 @@
+namespace BELDEREN.Shared.Entities.Interfaces;
+
+public interface ISoftDelete
+{
+    bool IsDeleted { get; set; }
+}

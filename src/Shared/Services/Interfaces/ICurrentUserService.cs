@@ -1,0 +1,6 @@
+namespace BELDEREN.Shared.Services.Interfaces;
+
+public interface ICurrentUserService
+{
+    string? UserId { get; }
+}

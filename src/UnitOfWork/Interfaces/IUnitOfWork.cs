@@ -1,0 +1,6 @@
+namespace BELDEREN.EFCore.UnitOfWork.Interfaces;
+
+public interface IUnitOfWork
+{
+    Task<int> SaveChangesAsync(CancellationToken cancellationToken = default);
+}
