@@ -197,8 +197,8 @@ public class EfRepository<TEntity, TKey, TDbContext> : IRepository<TEntity, TKey
     {
         // Placeholder only; both branches below replace it with a query over the set.
         IQueryable<TEntity> query = Enumerable.Empty<TEntity>().AsQueryable();
-        // Named filters are skipped only when ignoreQueryFilters is true and a name is given; a
-        // name alone, or the flag alone, leaves every filter applied.
+        // The flag with a name skips that named filter only; the flag alone skips every filter, and
+        // a name alone leaves every filter applied.
         if (ignoreQueryFilters && nameQueryFilters != null)
         {
             var filters = new[] { nameQueryFilters };
@@ -209,7 +209,7 @@ public class EfRepository<TEntity, TKey, TDbContext> : IRepository<TEntity, TKey
         }
         else
         {
-            query = set
+            query = (ignoreQueryFilters ? set.IgnoreQueryFilters() : set)
                 .AsNoTracking()
                 .ApplyIncludes(includes);
         }

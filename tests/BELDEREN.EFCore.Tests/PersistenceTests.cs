@@ -81,6 +81,14 @@ public sealed class PersistenceTests : IDisposable
     }
 
     [Fact]
+    public async Task IgnoringQueryFiltersWithoutANameShowsDeletedRows()
+    {
+        Notes.Delete((await SeedAsync("a"))[0]);
+        await SaveAsync();
+        Assert.Single(await Notes.GetAllAsync(ignoreQueryFilters: true));
+    }
+
+    [Fact]
     public async Task Reads()
     {
         var notes = await SeedAsync("a", "b", "bb");
