@@ -4,7 +4,7 @@ namespace BELDEREN.Shared.Entities.Interfaces;
 /// Base entity interface
 /// </summary>
 /// <typeparam name="TKey">The primary key type</typeparam>
-public interface IEntity<TKey>: Shared.Entities.Interfaces.IAuditable, Shared.Entities.Interfaces.ISoftDelete
+public interface IEntity<TKey> : IAuditable, ISoftDelete
 {
     /// <summary>
     /// Unique Id
