@@ -33,10 +33,7 @@ public static class QueryableExtensions
         if (includes == null)
             return query;
 
-        // Always passes here, since null already returned above.
-        ArgumentNullException.ThrowIfNull(includes);
-        query = includes(query);
-        return query;
+        return includes(query);
     }
 
     public static IQueryable<TEntity> ApplyNoTracking<TEntity>(
