@@ -195,16 +195,14 @@ public class EfRepository<TEntity, TKey, TDbContext> : IRepository<TEntity, TKey
         bool ignoreQueryFilters = false,
         string? nameQueryFilters = null)
     {
-        // Placeholder only; both branches below replace it with a query over the set.
-        IQueryable<TEntity> query = Enumerable.Empty<TEntity>().AsQueryable();
+        IQueryable<TEntity> query;
         // The flag with a name skips that named filter only; the flag alone skips every filter, and
         // a name alone leaves every filter applied.
         if (ignoreQueryFilters && nameQueryFilters != null)
         {
-            var filters = new[] { nameQueryFilters };
-            query = set.AsQueryable()
+            query = set
                 .AsNoTracking()
-                .IgnoreQueryFilters(filters)
+                .IgnoreQueryFilters([nameQueryFilters])
                 .ApplyIncludes(includes);
         }
         else
